@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using PioLibraryCore;
 using System.Reflection;
 using vPOSCoreDataAccess;
+using vPOSCoreDataAccess.ObjectLayer.Schema;
 
 namespace vPOSRetailLibrary.CoreLibrary
 {
@@ -57,14 +58,14 @@ namespace vPOSRetailLibrary.CoreLibrary
                 CloudSyncmanage?.SyncDataAsync(DBBase, Devicemanage.CmpyId,CoreUIDelegates?.DisplaySyncstatus);
             }
         }
-        public void QueryItems(string Querytext)
+        public List<TcItem> QueryItems(string Querytext)
         {
             if(Querytext == null || Querytext == "")
             {
-                return;
+                return [];
             }
             using var DM = new DataModelAccess(DBBase);
-            DM.GetItem(Querytext);
+            return DM.GetItem(Querytext);
         }
         /// <summary>
         /// Both resolve singletons, so each call returns the same instance.
