@@ -59,7 +59,7 @@ namespace vPOSRetailLibrary.CoreLibrary
                 return;
             }
                 
-            DataModelAccess dm = new DataModelAccess(DBBase);
+            using DataModelAccess dm = new DataModelAccess(DBBase);
             var DefaultTime = new DateTime(2000, 1, 1);
             var LastUpdateTime = dm.GetTableLastUpdated("cItem", "updated", DefaultTime);
             displaySyncstatus?.Invoke("連線中...");

@@ -32,7 +32,7 @@ namespace vPOSRetailLibrary.CoreLibrary
 
         public async Task CheckDBSchema()
         {
-            var DM=new DataModelAccess(DBBase);
+            using var DM=new DataModelAccess(DBBase);
             DM.CheckDBSchema();
         }
         /// <summary>
@@ -43,8 +43,8 @@ namespace vPOSRetailLibrary.CoreLibrary
         {
             if(Devicemanage == null || !await Devicemanage.Init())
             {
-                // With no callback set, this awaits a null task.
-                await (CoreUIDelegates?.DisplayCmpylink?.Invoke(Devicemanage?.LinkNumber));
+                // With no callback set, there is nothing to wait for before the retry.
+                await (CoreUIDelegates?.DisplayCmpylink?.Invoke(Devicemanage?.LinkNumber) ?? Task.CompletedTask);
                 await LinkCheck();
             }
 
@@ -53,9 +53,7 @@ namespace vPOSRetailLibrary.CoreLibrary
         {
             if (Devicemanage != null)
             {
-                // The sync task is not awaited, so Initialization can return before syncing
-                // finishes.
-                CloudSyncmanage?.SyncDataAsync(DBBase, Devicemanage.CmpyId,CoreUIDelegates?.DisplaySyncstatus);
+                await (CloudSyncmanage?.SyncDataAsync(DBBase, Devicemanage.CmpyId,CoreUIDelegates?.DisplaySyncstatus) ?? Task.CompletedTask);
             }
         }
         public List<TcItem> QueryItems(string Querytext)
@@ -94,7 +92,7 @@ namespace vPOSRetailLibrary.CoreLibrary
                 var meVersion = "x.x.x.x";
                 try
                 {
-                    meVersion = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
+                    meVersion = Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? meVersion;
                 }
                 catch { }
                 meVersion += "R";

@@ -32,36 +32,40 @@ namespace vPOSRetailLibrary.Tests
             };
             File.WriteAllText(DataFile, JsonSerializer.Serialize(new { SyncItem, SyncUnit = SyncItem[..0], SyncUnitMember = SyncItem[..0], SyncOffers = SyncItem[..0] }));
         }
+        async Task Link(string LinkNumber)
+        {
+            (await Cloud.CreateClient().PostAsync($"Link/{LinkNumber}/C1", null)).EnsureSuccessStatusCode();
+        }
         /// <summary>
-        /// A new provider, as at each start of the front end; returns the core once the sync has
-        /// ended, with the statuses it reported.
+        /// A new provider, as at each start of the front end; returns the core once initialized,
+        /// with the statuses it reported. Without LinkInCallback the link callback is shown once,
+        /// then removed, and the device is linked half a second later.
         /// </summary>
-        async Task<(vPosRetailCore, List<string?>)> Start()
+        async Task<(vPosRetailCore, List<string?>)> Start(bool LinkInCallback = true)
         {
             var services = new ServiceCollection().AddvPOSRetailLibrary();
             services.AddHttpClient("CloudSyncClient", c => c.BaseAddress = Cloud.Server.BaseAddress)
                 .ConfigurePrimaryHttpMessageHandler(() => Cloud.Server.CreateHandler());
             var core = services.BuildServiceProvider().GetRequiredService<vPosRetailCore>();
             var statuses = new List<string?>();
-            var synced = new TaskCompletionSource();
             core.CoreUIDelegates = new CoreDelegates
             {
                 DisplayCmpylink = async LinkNumber =>
                 {
                     LinkNumbers.Add(LinkNumber);
-                    (await Cloud.CreateClient().PostAsync($"Link/{LinkNumber}/C1", null)).EnsureSuccessStatusCode();
-                },
-                DisplaySyncstatus = SyncStatus =>
-                {
-                    statuses.Add(SyncStatus);
-                    if (SyncStatus == null)
+                    if (LinkInCallback)
                     {
-                        synced.SetResult();
+                        await Link(LinkNumber);
                     }
-                }
+                    else
+                    {
+                        core.CoreUIDelegates!.DisplayCmpylink = null;
+                        _ = Task.Delay(500).ContinueWith(_ => Link(LinkNumber));
+                    }
+                },
+                DisplaySyncstatus = statuses.Add
             };
-            await core.Initialization();
-            await synced.Task.WaitAsync(TimeSpan.FromSeconds(30));
+            await core.Initialization().WaitAsync(TimeSpan.FromSeconds(30));
             return (core, statuses);
         }
 
@@ -74,6 +78,23 @@ namespace vPOSRetailLibrary.Tests
             Assert.Contains("更新品項完成,總共2筆...", statuses);
             Assert.Null(statuses[^1]);
             Assert.Equal(new[] { "I1", "I2" }, core.QueryItems("tea").Select(i => i.Item_Id).Order());
+        }
+
+        [Fact]
+        public async Task WithoutALinkCallbackInitializationPollsUntilLinked()
+        {
+            var (_, statuses) = await Start(LinkInCallback: false);
+
+            Assert.Single(LinkNumbers);
+            Assert.Null(statuses[^1]);
+        }
+
+        [Fact]
+        public async Task AFailedTableFetchFailsInitialization()
+        {
+            File.WriteAllText(DataFile, "{\"SyncItem\": []}");
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => Start());
         }
 
         [Fact]
