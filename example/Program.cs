@@ -6,7 +6,6 @@ using vPOSRetailLibrary.CoreLibrary;
 var services = new ServiceCollection().AddvPOSRetailLibrary();
 services.AddHttpClient("CloudSyncClient", c => c.BaseAddress = new Uri(args[0]));
 var core = services.BuildServiceProvider().GetRequiredService<vPosRetailCore>();
-var synced = new TaskCompletionSource();
 core.CoreUIDelegates = new CoreDelegates
 {
     DisplayCmpylink = async LinkNumber =>
@@ -14,17 +13,9 @@ core.CoreUIDelegates = new CoreDelegates
         Console.WriteLine($"Link number: {LinkNumber}");
         await Task.Delay(2000);
     },
-    DisplaySyncstatus = SyncStatus =>
-    {
-        Console.WriteLine(SyncStatus ?? "Sync done");
-        if (SyncStatus == null)
-        {
-            synced.SetResult();
-        }
-    }
+    DisplaySyncstatus = SyncStatus => Console.WriteLine(SyncStatus ?? "Sync done")
 };
 await core.Initialization();
-await synced.Task;
 string? line;
 while ((line = Console.ReadLine()) != null)
 {
