@@ -44,8 +44,7 @@ namespace vPOSRetailLibrary.CoreLibrary
         /// </summary>
         public async Task<T?> GetDataAsync<T>(string subUrl)
         {
-            var response = await _http.GetFromJsonAsync<T>(subUrl);
-            return response;
+            return await _http.GetFromJsonAsync<T>(subUrl);
         }
         /// <summary>
         /// Pulls each table in turn, asking only for rows changed after the newest local "updated"
